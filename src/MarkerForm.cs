@@ -53,11 +53,13 @@ namespace LightboxDesktopClicker
             CenterOnAnchor();
         }
 
+#if !MONO
         protected override void OnDpiChanged(DpiChangedEventArgs e)
         {
             base.OnDpiChanged(e);
             CenterOnAnchor();
         }
+#endif
 
         protected override CreateParams CreateParams
         {
