@@ -118,7 +118,7 @@ namespace LightboxDesktopClicker
                 graphics.DrawLine(outer, 43, 25, 49, 25);
                 // The white disc is filled after the inner ring so it covers the ring's inner edge
                 // and gives the number a plain backdrop.
-                graphics.FillEllipse(white, 16, 16, 18, 18);
+                graphics.FillEllipse(white, 15, 15, 20, 20);
 
                 string text = number.ToString();
                 // Smaller fonts for longer numbers keep up to three digits inside the 20-unit

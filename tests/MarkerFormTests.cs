@@ -43,11 +43,14 @@ namespace LightboxDesktopClicker
                     form.DrawToBitmap(bitmap, new Rectangle(0, 0, 100, 100));
                     Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 6).ToArgb());
                     Assert.Equal(Color.Magenta.ToArgb(), bitmap.GetPixel(2, 2).ToArgb());
-                    Point[] numberPixels = Enumerable.Range(0, 100 * 100).Select(i => new Point(i % 100, i / 100))
-                        .Where(p => bitmap.GetPixel(p.X, p.Y).ToArgb() == Color.Green.ToArgb()).ToArray();
+                    Point[] pixels = Enumerable.Range(0, 100 * 100).Select(i => new Point(i % 100, i / 100)).ToArray();
+                    Point[] numberPixels = pixels.Where(p => bitmap.GetPixel(p.X, p.Y).ToArgb() == Color.Green.ToArgb()).ToArray();
                     Assert.NotEmpty(numberPixels);
                     // The label box is 30..70; a number too big for it is clipped at its edge.
                     Assert.All(numberPixels, p => Assert.True(p.X > 30 && p.X < 69 && p.Y > 30 && p.Y < 69));
+                    // The disc runs into the inner ring, whose outer edge is 24.8 from the centre: nothing see-through between.
+                    Assert.DoesNotContain(pixels, p => Math.Pow(p.X - 50, 2) + Math.Pow(p.Y - 50, 2) < 24 * 24
+                        && bitmap.GetPixel(p.X, p.Y).ToArgb() == Color.Magenta.ToArgb());
                 }
             }
         }
