@@ -35,6 +35,7 @@ namespace LightboxDesktopClicker
         [Fact]
         public void DrawsMarkerAndNumberInTheirColours()
         {
+            Point[] pixels = Enumerable.Range(0, 100 * 100).Select(i => new Point(i % 100, i / 100)).ToArray();
             foreach (int number in new[] { 7, 42, 888 })
             {
                 using (MarkerForm form = new MarkerForm(number, Point.Empty, 100, Color.Blue, Color.Green))
@@ -43,7 +44,6 @@ namespace LightboxDesktopClicker
                     form.DrawToBitmap(bitmap, new Rectangle(0, 0, 100, 100));
                     Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 6).ToArgb());
                     Assert.Equal(Color.Magenta.ToArgb(), bitmap.GetPixel(2, 2).ToArgb());
-                    Point[] pixels = Enumerable.Range(0, 100 * 100).Select(i => new Point(i % 100, i / 100)).ToArray();
                     Point[] numberPixels = pixels.Where(p => bitmap.GetPixel(p.X, p.Y).ToArgb() == Color.Green.ToArgb()).ToArray();
                     Assert.NotEmpty(numberPixels);
                     // The label box is 30..70; a number too big for it is clipped at its edge.
